@@ -52,6 +52,7 @@ namespace MouseSaint
         public void OnDisable()
         {
             Logger = null;
+            Enums.Sounds.UnregisterValues();
         }
     }
 }
