@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using MoreSlugcats;
 using RWCustom;
 using UnityEngine;
 
@@ -143,7 +142,8 @@ public class Player : Creature
     // head + (burstX, burstY + 60), killing the creatures around that point.
     public void ClassMechanicsSaint()
     {
-        // Declared up front so that reach, popAt and radii take locals 7 to 9, as in the game.
+        // Declared up front so that reach, popAt and radii take locals 7 to 9, as the mod's IL hook
+        // expects; each patched statement follows another of its block, so no branch lands on it.
         Vector2 head, point;
         float scale, distance;
         int i;
