@@ -46,38 +46,38 @@ namespace MouseSaint
                 orig.Invoke(self);
                 return;
             }
-            SniperVar x = sniperVar.GetOrCreateValue(self);
+            SniperVar vars = sniperVar.GetOrCreateValue(self);
             // Settings are read once per player, so changing them takes effect only for players
             // created afterwards.
-            if (x.inited == false)
+            if (vars.inited == false)
             {
-                x.snipersound = OptionsMenu.config_SniperSound.Value;
-                x.instantpop = OptionsMenu.config_InstantPop.Value;
-                x.infgodtime = OptionsMenu.config_InfiniteGodTime.Value;
-                x.inited = true;
+                vars.snipersound = OptionsMenu.config_SniperSound.Value;
+                vars.instantpop = OptionsMenu.config_InstantPop.Value;
+                vars.infgodtime = OptionsMenu.config_InfiniteGodTime.Value;
+                vars.inited = true;
             }
 
-            if (Input.GetMouseButton(0)) x.toFire = true;
-            else x.toFire = false;
+            if (Input.GetMouseButton(0)) vars.toFire = true;
+            else vars.toFire = false;
 
             // Releasing the right button also sets toFire, so the game's own charge-up runs as
             // usual when not aiming.
             if (Input.GetMouseButton(1))
             {
-                x.isAiming = true;
+                vars.isAiming = true;
             }
             else
             {
-                x.isAiming = false;
-                x.toFire = true;
+                vars.isAiming = false;
+                vars.toFire = true;
             }
 
             // Holding throw while ascended keeps the burst active as long as the player aims.
-            if (x.isAiming && self.monkAscension) self.input[0].thrw = true;
+            if (vars.isAiming && self.monkAscension) self.input[0].thrw = true;
 
             orig.Invoke(self);
 
-            if (x.isAiming)
+            if (vars.isAiming)
             {
                 // Mouse screen position plus camera position gives room coordinates; subtracting
                 // the head chunk makes the burst offset relative to the player.
@@ -93,7 +93,7 @@ namespace MouseSaint
 
                 // Aiming without the left button holds the charge at zero, so nothing fires until
                 // clicked.
-                if (!x.toFire)
+                if (!vars.toFire)
                     self.killFac = 0;
             }
         }
