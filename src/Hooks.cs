@@ -178,7 +178,7 @@ namespace MouseSaint
                     i => i.MatchLdsfld<SoundID>("SS_AI_Give_The_Mark_Boom"),
                     i => i.MatchLdarg(0),
                     i => i.MatchCall<Creature>("get_mainBodyChunk"), //mainBodyChunk
-                    i => i.MatchLdcI4(0),                            //mainBodyChunk.index
+                    i => i.MatchLdcI4(0),                            //loop: false
                     i => i.MatchLdcR4(1),
                     i => i.MatchLdcR4(0.5f)
                 ))
